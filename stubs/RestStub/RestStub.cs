@@ -29,7 +29,8 @@ namespace RestStub
                     }
                     catch (Exception)
                     {
-                        // Stop ends GetContext with an exception, and the loop with it.
+                        // Stop ends GetContext with an exception, and the loop with it; a request whose
+                        // answer fails is left unanswered.
                     }
                 }
             }) { IsBackground = true }.Start();
