@@ -19,11 +19,12 @@ namespace Brimerel.ICSCommon.ApiClient
         public TfcEnvironmentType TfcEnvironment { get; private set; }
 
         /// <summary>
-        /// Must be called before Instance is used; calling again replaces the shared instance.
+        /// Must be called before Instance is used; calling again with an accepted environment replaces
+        /// the shared instance.
         /// </summary>
         public static void InitializeInstance(TfcEnvironmentType tfcEnvironment)
         {
-            Instance = new AdaptLinkHelper
+            var instance = new AdaptLinkHelper
             {
                 TfcEnvironment = tfcEnvironment
             };
@@ -36,26 +37,27 @@ namespace Brimerel.ICSCommon.ApiClient
                 // LOCAL and DEV share the dev2 host; only the gateway URL differs for LOCAL.
                 case TfcEnvironmentType.LOCAL:
                 case TfcEnvironmentType.DEV:
-                    Instance._brimerelCloudRootUrl = dev2_apps_thermofisher_com;
+                    instance._brimerelCloudRootUrl = dev2_apps_thermofisher_com;
                     break;
 
                 case TfcEnvironmentType.TEST:
-                    Instance._brimerelCloudRootUrl = test_apps_thermofisher_com;
+                    instance._brimerelCloudRootUrl = test_apps_thermofisher_com;
                     break;
 
                 case TfcEnvironmentType.STAGE:
-                    Instance._brimerelCloudRootUrl = stage_apps_thermofisher_com;
+                    instance._brimerelCloudRootUrl = stage_apps_thermofisher_com;
                     break;
 
                 case TfcEnvironmentType.PROD:
-                    Instance._brimerelCloudRootUrl = prod_apps_thermofisher_com;
+                    instance._brimerelCloudRootUrl = prod_apps_thermofisher_com;
                     break;
 
                 // CHINASTAGE, CHINAPROD, DEV3 and TEST3 are rejected here, so those values never
                 // reach the link methods.
                 default:
-                    throw new Exception(string.Format("CloudEnvironment invalid: '{0}'", Instance.TfcEnvironment));
+                    throw new Exception(string.Format("CloudEnvironment invalid: '{0}'", instance.TfcEnvironment));
             }
+            Instance = instance;
         }
 
         public static AdaptLinkHelper Instance { get; private set; }
