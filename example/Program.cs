@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Serialization;
 using Brimerel.Adapt.BaseModel;
 using Brimerel.ApiClientBase;
 using Newtonsoft.Json.Linq;
@@ -15,6 +16,17 @@ namespace Brimerel.Example
         public string Path { get; set; }
         public Dictionary<string, string> Headers { get; set; }
         public JToken Body { get; set; }
+    }
+
+    /// <summary>
+    /// What the REST stub answers in XML for each request under /api/xml/.
+    /// </summary>
+    [XmlRoot("echo")]
+    public class XmlEcho
+    {
+        [XmlElement("method")] public string Method { get; set; }
+        [XmlElement("path")] public string Path { get; set; }
+        [XmlElement("accept")] public string Accept { get; set; }
     }
 
     public class Item
@@ -34,7 +46,7 @@ namespace Brimerel.Example
         public BaseResult<Echo> UpdateItem(Item item) => SendPutRequest<Echo>(item, "api/items/1");
         public BaseResult<Echo> GetItem() => SendGetRequest<Echo>("api/items/1?view=full");
         public BaseResult<Echo> DeleteItem() => SendDeleteRequest<Echo>("api/items/1");
-        public BaseResult<Echo> GetC4S() => SendGetRequestforC4S<Echo>("api/c4s/status");
+        public BaseResult<XmlEcho> GetC4S() => SendGetRequestforC4S<XmlEcho>("api/xml/c4s/status");
         public BaseResult<Echo> GetMissing() => SendGetRequest<Echo>("missing/path");
     }
 
@@ -48,14 +60,17 @@ namespace Brimerel.Example
             Print("PUT", client.UpdateItem(item));
             Print("GET", client.GetItem());
             Print("DELETE", client.DeleteItem());
-            Print("C4S GET", client.GetC4S());
+            var status = client.GetC4S();
+            Print("C4S GET", status);
+            if (status.Result != null)
+                Console.WriteLine($"  echoed {status.Result.Method} {status.Result.Path} in XML, Accept: {status.Result.Accept}");
             Print("GET missing", client.GetMissing());
         }
 
-        static void Print(string call, BaseResult<Echo> result)
+        static void Print(string call, BaseResultRoot result)
         {
             Console.WriteLine($"{call}: IsSuccess={result.IsSuccess} StatusCode={result.StatusCode} Error={result.Error} ErrorDetail={result.ErrorDetail}");
-            var echo = result.Result;
+            var echo = (result as BaseResult<Echo>)?.Result;
             if (echo == null)
                 return;
             foreach (var name in new[] { "ClientVersion", "ClientEnv", "AgentNm", "Sprox-Service" })

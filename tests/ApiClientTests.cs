@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Xml.Serialization;
 using Brimerel.Adapt.BaseModel;
 using Brimerel.ApiClientBase;
 using Newtonsoft.Json.Linq;
@@ -19,6 +20,14 @@ namespace Brimerel.Tests
 
         public BaseResult<T> Post<T>(object body, string apiPath, List<HeaderValue> headers = null) => SendPostRequest<T>(body, apiPath, headers);
         public BaseResult<T> Get<T>(string apiPath, string uri = null) => SendGetRequest<T>(apiPath, null, uri);
+        public BaseResult<T> GetXml<T>(string apiPath) => SendGetRequestforC4S<T>(apiPath);
+    }
+
+    [XmlRoot("echo")]
+    public class XmlEcho
+    {
+        [XmlElement("method")] public string Method { get; set; }
+        [XmlElement("accept")] public string Accept { get; set; }
     }
 
     public sealed class StubFixture : IDisposable
@@ -86,6 +95,16 @@ namespace Brimerel.Tests
             Assert.True(result.IsSuccess);
             Assert.Equal("GET", (string)result.Result["method"]);
             Assert.Equal("/api/items?id=1", (string)result.Result["path"]);
+        }
+
+        [Fact]
+        public void XmlGet_AsksForXmlAndReadsTheXmlBody()
+        {
+            var result = new TestApiClient(_baseUri).GetXml<XmlEcho>("api/xml/status");
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal("GET", result.Result.Method);
+            Assert.Equal("application/xml", result.Result.Accept);
         }
 
         [Fact]

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
+using System.Xml.Serialization;
 using Brimerel.Adapt.BaseModel;
 
 namespace Brimerel.ApiClientBase
@@ -56,15 +59,16 @@ namespace Brimerel.ApiClientBase
             return SendRequestCommon<T>(null, apiPath, HttpMethod.Get, headers, ApplicationXml);
         }
         /// <summary>
-        /// Sends one request synchronously and never throws for transport or HTTP failures;
-        /// failures come back as IsSuccess false with Error and ErrorDetail set.
+        /// Sends one request synchronously and never throws for transport, HTTP or response-body
+        /// failures; failures come back as IsSuccess false with Error and ErrorDetail set.
         /// </summary>
         BaseResult<T> SendRequestCommon<T>(object requestContent, string apiPath, HttpMethod httpMethod, List<HeaderValue> headers = null, string applicationJsonorXml = null, string baseUrl = null)
         {
             
             Uri uri = GetUri(apiPath, baseUrl);
             // The body is always JSON-serialized, even when the XML media type is passed, so the
-            // XML path only makes sense for bodiless GETs.
+            // XML path only makes sense for bodiless GETs; the media type is also asked for in Accept
+            // and an XML response is read with XmlSerializer.
             var jsonInput = requestContent == null ? null : JsonSerializeHelper.Serialize(requestContent);
 
             HttpResponseMessage response;
@@ -83,6 +87,7 @@ namespace Brimerel.ApiClientBase
                     Content = content                                        
                 };
                 UpdateRequestHeaders(request, headers);
+                request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(applicationJsonorXml));
 
                 var sw = Stopwatch.StartNew();
 
@@ -124,7 +129,17 @@ namespace Brimerel.ApiClientBase
                 if (typeof(T) != typeof(NullResult))
                 {
                     var contentString = response.Content.ReadAsStringAsync().Result;
-                    result.Result = JsonSerializeHelper.Deserialize<T>(contentString);
+                    try
+                    {
+                        result.Result = applicationJsonorXml == ApplicationXml
+                            ? (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(contentString))
+                            : JsonSerializeHelper.Deserialize<T>(contentString);
+                    }
+                    catch (Exception e)
+                    {
+                        result.Error = $"API call to {apiPath}. Unreadable response content";
+                        result.ErrorDetail = $"{e}";
+                    }
                 }
             }
             else

@@ -1,10 +1,12 @@
 // A stand-in for the REST back end, not the real service: it answers on a loopback prefix and
-// echoes each request under /api/ as JSON, so that API clients can be run and tested here.
+// echoes each request under /api/xml/ as XML and elsewhere under /api/ as JSON, so that API clients can
+// be run and tested here.
 using System;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace RestStub
@@ -41,7 +43,15 @@ namespace RestStub
         {
             var request = context.Request;
             string text;
-            if (request.Url.AbsolutePath.StartsWith("/api/"))
+            if (request.Url.AbsolutePath.StartsWith("/api/xml/"))
+            {
+                text = new XElement("echo",
+                    new XElement("method", request.HttpMethod),
+                    new XElement("path", request.Url.PathAndQuery),
+                    new XElement("accept", request.Headers["Accept"])).ToString();
+                context.Response.ContentType = "application/xml";
+            }
+            else if (request.Url.AbsolutePath.StartsWith("/api/"))
             {
                 string body;
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
