@@ -180,17 +180,17 @@ namespace Brimerel.ApiClientBase
                 if (headers == null)
                     headers = new List<HeaderValue>();
                 // The client values always win over any caller-supplied header of the same name.
-                if (headers.Exists(h => h.Name.Equals("ClientVersion")))
-                    headers.RemoveAll(h => h.Name.Equals("ClientVersion"));
-                headers.Add(new HeaderValue("ClientVersion", _clientInfo.ClientVersion));
+                if (headers.Exists(h => h.Name.Equals(HttpHeaderNameConstants.ClientVersion)))
+                    headers.RemoveAll(h => h.Name.Equals(HttpHeaderNameConstants.ClientVersion));
+                headers.Add(new HeaderValue(HttpHeaderNameConstants.ClientVersion, _clientInfo.ClientVersion));
 
-                if (headers.Exists(h => h.Name.Equals("ClientEnv")))
-                    headers.RemoveAll(h => h.Name.Equals("ClientEnv"));
-                headers.Add(new HeaderValue("ClientEnv", _clientInfo.ClientEnv));
+                if (headers.Exists(h => h.Name.Equals(HttpHeaderNameConstants.ClientEnv)))
+                    headers.RemoveAll(h => h.Name.Equals(HttpHeaderNameConstants.ClientEnv));
+                headers.Add(new HeaderValue(HttpHeaderNameConstants.ClientEnv, _clientInfo.ClientEnv));
 
-                if (headers.Exists(h => h.Name.Equals("AgentNm")))
-                    headers.RemoveAll(h => h.Name.Equals("AgentNm"));
-                headers.Add(new HeaderValue("AgentNm", ClientInfo.ClientAgentName));
+                if (headers.Exists(h => h.Name.Equals(HttpHeaderNameConstants.ClientAgentName)))
+                    headers.RemoveAll(h => h.Name.Equals(HttpHeaderNameConstants.ClientAgentName));
+                headers.Add(new HeaderValue(HttpHeaderNameConstants.ClientAgentName, ClientInfo.ClientAgentName));
             }
             if (headers != null)
             {
@@ -209,7 +209,7 @@ namespace Brimerel.ApiClientBase
                 if (_serviceId == null)
                     throw new Exception("SPROX ServiceId is required");
 
-                request.Headers.Add("Sprox-Service", _serviceId);
+                request.Headers.Add(HttpHeaderNameConstants.Sprox_Service, _serviceId);
             }
         }
     }
