@@ -30,7 +30,7 @@ namespace Brimerel.ICSCommon.ApiClient
             };
 
             // Only LOCAL counts as local, since it is the lowest value.
-            _isLocalDev = (int)tfcEnvironment <= (int) TfcEnvironmentType.LOCAL;
+            _isLocalDev = tfcEnvironment <= TfcEnvironmentType.LOCAL;
 
             switch(tfcEnvironment)
             {
